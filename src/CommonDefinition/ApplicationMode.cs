@@ -1,0 +1,9 @@
+namespace CommonDefinition
+{
+    public enum ApplicationMode
+    {
+        UniversMode = 0,
+        ServiceMode = 1,
+        FetalMode = 2
+    }
+}
